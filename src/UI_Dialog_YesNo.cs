@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public class UI_Dialog_YesNo : MonoBehaviour
+{
+    /// <summary>
+    /// Loads the DialogYN prefab from Resources; the caller fills Txt and OnYes.
+    /// </summary>
+    static internal UI_Dialog_YesNo Show()
+    {
+        GameObject go = Instantiate(Resources.Load<GameObject>("DialogYN"));
+        UI_Dialog_YesNo dyn = go.GetComponent<UI_Dialog_YesNo>();
+        return dyn;
+    }
+
+    public UnityEvent OnYes;
+    public Text Txt;
+
+    public void Yes()
+    {
+        OnYes.Invoke();
+        Close();
+    }
+
+    public void No()
+    {
+        Close();
+    }
+
+    public void Close()
+    {
+        Destroy(gameObject);
+    }
+}
