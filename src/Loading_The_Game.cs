@@ -1,4 +1,3 @@
-using UnityStandardAssets.Utility;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System;
-using MyPlayerPref;
 using UnityEngine.Advertisements;
 using SmartLocalization;
 

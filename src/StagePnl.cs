@@ -1,6 +1,5 @@
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using MyPlayerPref;
 using UnityEngine;
 
 /// <summary>

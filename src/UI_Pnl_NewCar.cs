@@ -57,11 +57,11 @@ public class UI_Pnl_NewCar : MonoBehaviour
                 CarManager car = GameEnvironment.GetCarByIdx(int.Parse(carIdStr));
                 // The filter mark shows only if every filter matches. A filter set to None, a
                 // negative era or an empty ID list matches every car.
-                if (CarFilter.AspirationFilter == CarManager.Aspiration.None || car.aspiration == CarFilter.AspirationFilter)
+                if (CarFilter.AspirationFilter == Aspiration.none || car.aspiration == CarFilter.AspirationFilter)
                 {
-                    if (CarFilter.OriginFilter == CarManager.Origin.None || car.Car_Origin == CarFilter.OriginFilter)
+                    if (CarFilter.OriginFilter == CarOrigin.None || car.Car_Origin == CarFilter.OriginFilter)
                     {
-                        if (CarFilter.CarTypeFilter == CarManager.Car_Type.None || car.car_type == CarFilter.CarTypeFilter)
+                        if (CarFilter.CarTypeFilter == CarType.None || car.car_type == CarFilter.CarTypeFilter)
                         {
                             if(CarFilter.CarEraFilter < 0 || car.car_era == CarFilter.CarEraFilter)
                             {

@@ -312,7 +312,7 @@ public class UserService : MonoBehaviour {
 
 				// The token is saved so that a later session can call GetUserData without logging
 				// in again.
-				PlayerPrefs.SetString("token", Token);
+				PlayerPrefs.SetString("Token", Token);
 
 				if(OnLogin != null) OnLogin(Data);
 			}
@@ -379,7 +379,7 @@ public class UserService : MonoBehaviour {
 					// the service exists.
 					Token = string.Empty;
 					PlayerPrefs.SetString("CurentName", "Anonymous");
-					PlayerPrefs.SetString("token", string.Empty);
+					PlayerPrefs.SetString("Token", string.Empty);
 				}
 			}
 		}
@@ -390,7 +390,7 @@ public class UserService : MonoBehaviour {
 				OnError(string.Format("{0}", GameEnvironment.LocalText("AU.Err.Server")));
 				Token = string.Empty;
 				PlayerPrefs.SetString("CurentName", "Anonymous");
-				PlayerPrefs.SetString("token", string.Empty);
+				PlayerPrefs.SetString("Token", string.Empty);
 			}
 		}
 	}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The component of the Resources prefab "AdsShowPlane".
+/// </summary>
+public class AdsShowPlane : MonoBehaviour
+{
+}

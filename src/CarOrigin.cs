@@ -1,0 +1,1 @@
+public enum CarOrigin { None, Europe, America, Japan }

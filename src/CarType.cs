@@ -1,0 +1,1 @@
+public enum CarType { None, Coupe, Sedan, Hatchback, Muscle }
