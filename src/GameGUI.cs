@@ -24,6 +24,8 @@ public class GameGUI : MonoBehaviour
     void OnDestroy()
     {
         if (Instance == this) Instance = null;
+        // The recorder goes with the race scene: a replay UI reads it until the unload.
+        RaceRecorder.Destroy();
     }
 
     void Start()
@@ -82,14 +84,12 @@ public class GameGUI : MonoBehaviour
         RaceEnvironment.isStart = false;
         RaceEnvironment.isFinish = false;
         RaceEnvironment.isWin = false;
-        RaceRecorder.Destroy();
         GameEnvironment.LoadLevel(RaceEnvironment.SceneName, RaceEnvironment.AddSceneName, LoadingPref);
     }
 
     public void ButtonToMainMenu()
     {
         RaceEnvironment.Reset();
-        RaceRecorder.Destroy();
         GameEnvironment.LoadLevel("main_menu", string.Empty, LoadingPref);
     }
 

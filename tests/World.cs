@@ -35,7 +35,9 @@ public abstract class World : IDisposable
         CarFilter.Use = false; GameGUI.Pause = false;
         GameEnvironment.OnSetMusic = null; GameEnvironment.OnSetSFX = null;
         AudioListener.volume = 1; Ads.NextResult = ShowResult.Failed;
-        Input.touches = new Touch[0]; Input.mouseButtons = new bool[3]; Input.mousePosition = Vector3.zero;
+        Input.touches = new Touch[0]; Input.mouseButtons = new bool[3]; Input.mousePosition = Vector3.zero; Input.mouseScrollDelta = Vector2.zero;
+        Screen.SetResolution(1920, 1080, true);
+        Screen.resolutions = new[] { Screen.currentResolution };
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Application.persistentDataPath = Data;
         MyPlayerPrefs.DeleteAll();

@@ -24,7 +24,9 @@ namespace UnityEngine
         public bool isPlaying => playing && clip != null && (loop || Time.unscaledTime - startTime < clip.length);
         public void Play() { playing = clip != null; startTime = Time.unscaledTime; }
         public void Stop() => playing = false;
-        public void PlayOneShot(AudioClip clip) { }
+        // the last clip played as a one-shot
+        public AudioClip LastOneShot;
+        public void PlayOneShot(AudioClip clip) => LastOneShot = clip;
     }
 
     public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
