@@ -43,7 +43,7 @@ public static class RestRequeser {
 
 				yield break;
             }
-            yield return www;
+            yield return null;
         }
 
 		Debug.LogFormat("Compleet: {0}", t);
