@@ -121,12 +121,14 @@ public class AccountTests : Net
         UserService.OnChange += d => up++;
         string e = Reg("Cloud");
         Assert.True(Pump(() => up == 1)); // the upload made on registering
-        MyPlayerPrefs.SetFloat("MusicVolume", .25f);
         MyPlayerPrefs.SetString("Gas_setPOS", "1");
         MyPlayerPrefs.SetInt("ShowCount", 3);
         GameManager.Instance.Player_Money = 777;
         GameManager.Instance.Save_Game(); // uploads through UI_Pnl_Top.SaveData
         Assert.True(Pump(() => up == 2));
+        MyPlayerPrefs.SetFloat("MusicVolume", .25f);
+        Host.ApplicationPause(true); // going to the background uploads too
+        Assert.True(Pump(() => up == 3));
         // a fresh data folder on another device
         MyPlayerPrefs.DeleteAll();
         PlayerPrefs.SetString("Gas_setPOS", "9");

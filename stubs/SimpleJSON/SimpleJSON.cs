@@ -30,7 +30,6 @@ namespace SimpleJSON
         }
         public static implicit operator string(JSONNode n) => n?.node == null ? null : n.Value;
         public static implicit operator int(JSONNode n) => n == null ? 0 : n.AsInt;
-        public static implicit operator bool(JSONNode n) => n != null && n.AsBool;
         public override string ToString() => node?.ToJsonString() ?? "";
     }
 }

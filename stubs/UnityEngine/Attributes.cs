@@ -23,6 +23,5 @@ namespace UnityEngine
     {
         public RuntimeInitializeLoadType loadType { get; }
         public RuntimeInitializeOnLoadMethodAttribute() { }
-        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
     }
 }

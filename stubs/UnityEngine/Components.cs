@@ -57,7 +57,6 @@ namespace UnityEngine
         // names of the bools set true (a list, so Instantiate copies it)
         public List<string> trueBools = new List<string>();
         public void SetBool(string name, bool value) { trueBools.Remove(name); if (value) trueBools.Add(name); }
-        public bool GetBool(string name) => trueBools.Contains(name);
     }
 
     public class ParticleSystem : Component
@@ -78,19 +77,14 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity;
+        public Vector3 velocity;
     }
 
-    public class Collider : Component
-    {
-        public bool enabled = true;
-    }
+    public class Collider : Component { }
     public class BoxCollider : Collider { }
-    public class MeshCollider : Collider { }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material[] materials = new Material[1];
         public Material material
         {
@@ -100,10 +94,7 @@ namespace UnityEngine
     }
     public class MeshRenderer : Renderer { }
 
-    public class Material : Object
-    {
-        public Color color = Color.white;
-    }
+    public class Material : Object { }
 
     public class Sprite : Object { }
     public class Texture2D : Object { }

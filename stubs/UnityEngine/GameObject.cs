@@ -11,7 +11,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, new Transform()) { }
 
         // asset: made outside the scene (prefab loader, Instantiate before the copy is complete).
@@ -74,11 +73,6 @@ namespace UnityEngine
             foreach (var g in Tree())
                 if (includeInactive || g.activeInHierarchy) l.AddRange(g.GetComponents<T>());
             return l.ToArray();
-        }
-        public T GetComponentInChildren<T>()
-        {
-            var a = GetComponentsInChildren<T>();
-            return a.Length > 0 ? a[0] : default;
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

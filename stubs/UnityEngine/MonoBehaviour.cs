@@ -10,9 +10,7 @@ namespace UnityEngine
         public Transform transform => go?.transform;
         public override string name { get => go?.name; set => go.name = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
     }
 
     public class Behaviour : Component

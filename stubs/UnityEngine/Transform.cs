@@ -38,7 +38,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public int GetSiblingIndex() => parent_ == null ? 0 : parent_.children.IndexOf(this);
         public void SetAsLastSibling()
         {
             if (parent_ == null) return;
@@ -56,7 +55,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 position
         {
             get => parent_ == null ? lp : parent_.TransformPoint(lp);
@@ -69,9 +67,7 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parent_ == null ? ls : Vector3.Scale(parent_.lossyScale, ls);
-        public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -87,13 +83,6 @@ namespace UnityEngine
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public void Translate(Vector3 v) => position += TransformDirection(v);
         public void Rotate(float x, float y, float z) => lr = lr * Quaternion.Euler(x, y, z);
-        public void Rotate(Vector3 axis, float angle) => lr = lr * Quaternion.AngleAxis(angle, axis);
-        public void LookAt(Transform target) => LookAt(target.position);
-        public void LookAt(Vector3 target)
-        {
-            var d = target - position;
-            if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d);
-        }
     }
 
     public class RectTransform : Transform

@@ -9,10 +9,7 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
-        public int fingerId;
-        public Vector2 position, deltaPosition;
-        public float deltaTime;
-        public int tapCount;
+        public Vector2 position;
         public TouchPhase phase;
     }
 }

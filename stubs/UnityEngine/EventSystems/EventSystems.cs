@@ -7,6 +7,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData
     {
-        public Vector2 delta, position;
+        public Vector2 delta;
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine.Events
         public void AddPersistentListener(UnityAction call) => persistentCalls.Add(call);
         public override int GetPersistentEventCount() => persistentCalls.Count;
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke()
         {
@@ -35,10 +34,8 @@ namespace UnityEngine.Events
     {
         public List<UnityAction<T0>> persistentCalls = new List<UnityAction<T0>>();
         [NonSerialized] public List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-        public void AddPersistentListener(UnityAction<T0> call) => persistentCalls.Add(call);
         public override int GetPersistentEventCount() => persistentCalls.Count;
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0)
         {
