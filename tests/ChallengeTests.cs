@@ -6,21 +6,6 @@ using Xunit;
 
 public class ChallengeTests : World
 {
-    internal static ChallengeSetup Open(int id)
-    {
-        Add<leagueSetup>("League", l =>
-        {
-            l.Menu = new GameObject("League_Menu");
-            l.ChallengePref = Resources.Load<GameObject>("Prefabs/ChallengeUI");
-            l.LoadingPref = Resources.Load<GameObject>("Prefabs/Loading");
-            l.RestrictionPref = new GameObject("Restriction");
-            l.RestrictionPref.AddComponent<RestrictionPnl>();
-            Host.MakeAsset(l.RestrictionPref);
-        }).EventBtn(id);
-        Host.Frame();
-        return ChallengeSetup.Instance;
-    }
-
     static bool[] On(StagePnl[] c, System.Func<StagePnl, GameObject> f) => c.Select(p => f(p).activeSelf).ToArray();
 
     [Fact]

@@ -16,7 +16,7 @@ public class RaceTests : World
         Menu();
         if (stage > 0) MyPlayerPrefs.SetInt("Challenge_1_Complete_state", 1);
         if (stage > 1) MyPlayerPrefs.SetInt("Challenge_1_Normal_Complete_state", 1);
-        ChallengeTests.Open(1).StartBtn();
+        Open(1).StartBtn();
         Host.RunUntil(() => RaceEnvironment.isStart);
     }
 

@@ -68,9 +68,9 @@ public abstract class World : IDisposable
     }
 
     /// <summary>
-    /// From the menu through a challenge screen into its race, until the race has started.
+    /// The league menu's event button: the challenge screen of race `id`.
     /// </summary>
-    protected void Race(int challengeId)
+    protected static ChallengeSetup Open(int id)
     {
         Add<leagueSetup>("League", l =>
         {
@@ -80,9 +80,17 @@ public abstract class World : IDisposable
             l.RestrictionPref = new GameObject("Restriction");
             l.RestrictionPref.AddComponent<RestrictionPnl>();
             Host.MakeAsset(l.RestrictionPref);
-        }).EventBtn(challengeId);
+        }).EventBtn(id);
         Host.Frame();
-        ChallengeSetup.Instance.StartBtn();
+        return ChallengeSetup.Instance;
+    }
+
+    /// <summary>
+    /// From the menu through a challenge screen into its race, until the race has started.
+    /// </summary>
+    protected void Race(int challengeId)
+    {
+        Open(challengeId).StartBtn();
         Host.RunUntil(() => RaceEnvironment.isStart);
     }
 
