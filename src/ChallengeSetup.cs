@@ -107,21 +107,4 @@ public class ChallengeSetup : MonoBehaviour
             leagueSetup.Instance.ShowRestriction();
         }
     }
-
-    public void Close()
-    {
-        Destroy(gameObject);
-        if (UI_Online.Instance)
-        {
-            UI_Online.Instance.TopList.SetActive(true);
-        }
-        else if (leagueSetup.Instance)
-        {
-            leagueSetup.Instance.Menu.SetActive(true);
-        }
-        else if (Main_Menu_Controller_New.Instance)
-        {
-            Main_Menu_Controller_New.Instance.To_Main_Menu();
-        }
-    }
 }

@@ -58,18 +58,8 @@ public class Menu_Buttons : MonoBehaviour
 
     public void Next_Car()
     {
-        Show_Car(1);
-    }
-
-    public void Previous_Car()
-    {
-        Show_Car(Car_Count - 1);
-    }
-
-    void Show_Car(int step)
-    {
         GameManager gm = GameManager.Instance;
-        gm.Shown_Car_ID = (gm.Shown_Car_ID + step) % Car_Count;
+        gm.Shown_Car_ID = (gm.Shown_Car_ID + 1) % Car_Count;
         gm.Spawn_Shown_Car();
         Start();
     }

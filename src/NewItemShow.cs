@@ -25,9 +25,4 @@ public class NewItemShow : MonoBehaviour
         s.Txt.text = string.IsNullOrEmpty(text) ? GameEnvironment.LocalText(key) : text;
         s.Pic.sprite = pic;
     }
-
-    public void Close()
-    {
-        Destroy(gameObject);
-    }
 }
