@@ -95,6 +95,10 @@ namespace UnityEngine
                     if (k is Behaviour b && b.live) { b.live = false; Call(b, M.OnDisable); }
             foreach (var x in tree)
             {
+                // Moved out of g by an OnDestroy before its turn: no longer part of g, so it lives on where it was put.
+                var t = x.transform;
+                while (t is object && !ReferenceEquals(t, g.transform)) t = t.parent_;
+                if (t is null) { Refresh(x); continue; }
                 foreach (var k in x.comps.ToArray()) Kill(k);
                 x.destroyed = true;
             }
