@@ -50,7 +50,11 @@ public class UiTests : World
         Assert.True(hud.activeSelf);
         Assert.False(cc);
         Assert.Null(cam.transform.parent);
+        Assert.Same(cam, Camera.main);
         Assert.Same(cam.transform, Menu_Manager.Instance.Menu_Camera_Transform);
+        ss.CameraBtn();
+        Host.Frame();
+        Assert.Same(O.FindObjectOfType<ScreenShotCamera>().transform, cam.transform.parent);
         Assert.Empty(Host.Exceptions);
     }
 
@@ -137,7 +141,7 @@ public class UiTests : World
         Assert.Null(GameObject.Find("B(Clone)"));
         Assert.Equal(4, PlayerPrefs.GetInt("ShowCount", 0));
 
-        foreach (var (pf, url) in new[] { (RuntimePlatform.Android, "and"), (RuntimePlatform.IPhonePlayer, "ios") })
+        foreach (var (pf, store) in new[] { (RuntimePlatform.Android, "https://play.google.com/"), (RuntimePlatform.IPhonePlayer, "https://apps.apple.com/") })
         {
             Application.platform = pf;
             RateUs.Show(2);
@@ -147,9 +151,9 @@ public class UiTests : World
             Assert.False(r.Panel.activeSelf);
             Host.Run(1.2f, 0.1f);
             Assert.True(r.Panel.activeSelf && r.Anim.enabled);
-            (r.AndroidRate, r.iOsRate) = ("and", "ios");
             r.Rate();
-            Assert.Equal(url, Application.LastOpenedURL);
+            Assert.Equal(pf == RuntimePlatform.Android ? r.AndroidRate : r.iOsRate, Application.LastOpenedURL);
+            Assert.StartsWith(store, Application.LastOpenedURL);
             Host.Frame();
             Assert.False(r);
         }
