@@ -12,7 +12,9 @@ namespace UnityEngine
         readonly Task task;
         public string text { get; private set; } = "";
         public string error { get; private set; } = "";
-        public bool isDone => task.IsCompleted;
+        readonly int frame = Time.frameCount;
+        // As in the engine, never done in the frame that made the request.
+        public bool isDone => task.IsCompleted && Time.frameCount > frame;
 
         public WWW(string url) { task = Task.Run(() => Send(() => client.GetAsync(url))); }
         public WWW(string url, WWWForm form) { task = Task.Run(() => Send(() => client.PostAsync(url, new FormUrlEncodedContent(form.fields)))); }
