@@ -152,9 +152,9 @@ public static class GameEnvironment
             }
             // With nothing saved, the window mode follows the current fullscreen state.
             WinMode = MyPlayerPrefs.GetInt("PCWinMode", Screen.fullScreen ? 0 : 1) == 1;
-            // && binds tighter than ||, so check alone forces the call. Otherwise both width and
-            // height must differ and WinMode must equal Screen.fullScreen.
-            if (PC_Resolution.width != Screen.width && PC_Resolution.height != Screen.height && WinMode == Screen.fullScreen || check)
+            // Applied when check is set, or when the width, the height or the window mode differs
+            // (WinMode equal to Screen.fullScreen means the mode differs).
+            if (PC_Resolution.width != Screen.width || PC_Resolution.height != Screen.height || WinMode == Screen.fullScreen || check)
             {
                 Screen.SetResolution(PC_Resolution.width, PC_Resolution.height, !WinMode);
             }

@@ -114,7 +114,7 @@ public class RaceFinish : MonoBehaviour {
         if(RaceEnvironment.isRace && (!RaceEnvironment.isWin || (RaceEnvironment.TimeSeconds>0 && RaceEnvironment.Laps==0)))
             TimeTxt.text=string.Format("{0}:{1}:00",tm.ToString("00"),ts.ToString("00"));
         else
-            TimeTxt.text=string.Format("{0}:{1}:{2}",tm.ToString("00"),ts.ToString("00"),tms.ToString("00"));
+            TimeTxt.text=string.Format("{0}:{1}:{2}",tm.ToString("00"),ts.ToString("00"),tms.ToString("000"));
         if(RaceEnvironment.isRace) {
             TitleTxt.text=GameEnvironment.LocalText(TitleKey);
             TitlePic.sprite=RaceEnvironment.Setup.Race.TitlePic;

@@ -210,7 +210,7 @@ public class RaceRecorder : MonoBehaviour
 		if (!Enabled) yield break;
 		if (!File.Exists(fileName)) yield break;
 
-		BinaryReader bw = new BinaryReader(File.Open(fileName, FileMode.Open));
+		using BinaryReader bw = new BinaryReader(File.Open(fileName, FileMode.Open));
 		if (bw.BaseStream.Length == 0)
 		{
 			bw.Close();
@@ -233,8 +233,8 @@ public class RaceRecorder : MonoBehaviour
 			try
 			{
 				RecPos p = new RecPos();
-				// Added before its fields are read, so a sample cut short at the end of the file
-				// stays in the list with what was read.
+				// Added before its fields are read; a sample cut short at the end of the file is
+				// taken out again.
 				PlayList.Add(p);
                 p.Smoke = bw.ReadBoolean();
                 p.BreakLight = bw.ReadBoolean();
@@ -247,6 +247,7 @@ public class RaceRecorder : MonoBehaviour
 			}
 			catch
 			{
+				PlayList.RemoveAt(PlayList.Count - 1);
 				break;
 			}
 			if (Time.unscaledTime - t > 0.1f)
@@ -417,8 +418,8 @@ public class RaceRecorder : MonoBehaviour
 		float spd = dir.magnitude / PlayDeltaTime;
 		dir.Normalize();
 		float dt = 0;
-		// Stops on reaching the last sample, the ghost being gone, or StopPlay.
-		while (isPlay && PlayIdx < PlayList.Count - 1 && PlayObj)
+		// Stops once the segment to the last sample has played, the ghost being gone, or StopPlay.
+		while (isPlay && PlayIdx < PlayList.Count && PlayObj)
 		{
 			Vector3 p = Vector3.Lerp(pos.Pos, LastPos.Pos, dt / PlayDeltaTime);
 			PlayObj.transform.position = p;
@@ -432,7 +433,7 @@ public class RaceRecorder : MonoBehaviour
 				dt -= PlayDeltaTime;
 				PlayIdx++;
 				pos = LastPos;
-				LastPos = PlayList[PlayIdx];
+				LastPos = PlayList[Mathf.Min(PlayIdx, PlayList.Count - 1)];
 				PlayDeltaTime = LastPos.Dt;
 				dir = LastPos.Pos - pos.Pos;
 				spd = dir.magnitude / PlayDeltaTime;
