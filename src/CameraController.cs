@@ -165,6 +165,7 @@ public class CameraController : MonoBehaviour {
 				if (Input.GetMouseButton(2)) {
 					deltaVec = (lt - (Vector2)Input.mousePosition) * 0.1f;
 				}
+				Angle = 0;
 				if (Input.GetMouseButton(1)) {
 					Angle = ((lt - (Vector2)Input.mousePosition) * 0.1f).x;
 				}

@@ -61,6 +61,8 @@ public class PlaySound : MonoBehaviour
 	{
         // Returns early only before Start has run and a source already exists.
         if (!isStarting && pAS) return;
+        // With nothing to play there is no source to make; Start removes the component.
+        if (Sound == null || Sound.Length == 0) return;
         // Finds the listener again if the cached one is gone, inactive or disabled. The last
         // enabled listener found wins; with none, one is added to the main camera.
         if (!Lisner || !Lisner.gameObject.activeInHierarchy || !Lisner.enabled)
@@ -94,8 +96,8 @@ public class PlaySound : MonoBehaviour
     {
         // An id past the end plays the last clip.
         pAS.clip = Sound[Mathf.Min(id, Sound.Length - 1)];
-        pAS.volume = Volume * Vol;
         Play(true);
+        pAS.volume = Volume * Vol;
     }
 
     public void Play() {
@@ -105,7 +107,8 @@ public class PlaySound : MonoBehaviour
 	public void Play(bool RestartPlay)
 	{
         if (!pAS ) OnEnable();
-		pAS.volume = Volume * (SFX ? 1 : GameEnvironment.MusicVolume);
+		// SFX keep the level that SetVolume or PlayClip gave them.
+		if (!SFX) pAS.volume = Volume * GameEnvironment.MusicVolume;
 
 		if (RestartPlay || !pAS.isPlaying) pAS.Play();
 		if (PlayOneTime) Destroy(this);
@@ -119,8 +122,8 @@ public class PlaySound : MonoBehaviour
 	void OnDestroy()
     {
         // The source sits on the listener's object, not this one, so it has to be destroyed
-        // explicitly.
-        if (pAS) Destroy(pAS);
+        // explicitly. A one-time sound keeps it until its clip has played.
+        if (pAS) Destroy(pAS, PlayOneTime ? pAS.clip.length : 0);
 
 		if (SFX ) GameEnvironment.OnSetSFX -= SetVolume;
 			else GameEnvironment.OnSetMusic -= SetVolume;

@@ -28,6 +28,7 @@ public class Tech1 : MonoBehaviour {
     RCC_CarControllerV3 controller;
     private void OnDisable() {
         GameGUI.Pause=false;
+        RCC.Instance.CarControlUI.SetActive(true);
         Time.timeScale=tsc;
         AudioListener.volume=GameEnvironment.SoundVolume/2;
         }

@@ -227,6 +227,7 @@ public class UI_Online : MonoBehaviour
         if (Top != null)
         {
             LastTop = Top;
+            MeTopIdx = -1;
             TopListItems = GetComponentsInChildren<UI_Online_Line>();
             int n = 0;
             // n counts filled rows. Zero-score entries are skipped unless they belong to this
@@ -267,7 +268,7 @@ public class UI_Online : MonoBehaviour
                     TopListItems[n].Platform[1].SetActive(GameEnvironment.GetPlatform() == 11);
                     TopListItems[n].Platform[2].SetActive(GameEnvironment.GetPlatform() == 1000);
                     Debug.LogFormat("Bonus!!!! : {0}", Top[i].Bonus);
-                    if (!string.IsNullOrEmpty(Top[i].Bonus))
+                    if (!string.IsNullOrEmpty(Top[i].Bonus) && Top[i].Bonus.StartsWith("CarID"))
                     {
                         // Same "CarID" plus one character prefix as in GetCurrentBonus.
                         int car_id = int.Parse(Top[i].Bonus.Substring(6));
@@ -400,8 +401,8 @@ public class UI_Online : MonoBehaviour
 
     internal IEnumerator StartEvent(int GhostID)
     {
-        // Expects MeTopIdx to be set, since it indexes LastTop directly.
-        LoadingSoloRace = GhostID == LastTop[MeTopIdx].UserId;
+        // MeTopIdx is the player's row, -1 when the player isn't listed.
+        LoadingSoloRace = MeTopIdx >= 0 && GhostID == TopListItems[MeTopIdx].UserId;
         TopList.SetActive(false);
         Loading.SetActive(true);
         RaceEnvironment.isRace = true;

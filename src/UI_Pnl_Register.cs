@@ -203,7 +203,7 @@ public class UI_Pnl_Register : MonoBehaviour {
 
         PlayerPrefs.SetString("CurentEmail", CurrentEmail);
         PlayerPrefs.SetString("CurentName", CurrentName);
-        PlayerPrefs.SetString("CurentPassword", CurrentPassword);
+        PlayerPrefs.DeleteKey("CurentPassword");
         UI_Pnl_Top.Instance.UpdatePilot();
 
         Destroy(gameObject);
@@ -234,7 +234,7 @@ public class UI_Pnl_Register : MonoBehaviour {
         CurrentName = Dat.name;
         PlayerPrefs.SetString("CurentEmail", CurrentEmail);
         PlayerPrefs.SetString("CurentName", CurrentName);
-        PlayerPrefs.SetString("CurentPassword", CurrentPassword);
+        PlayerPrefs.DeleteKey("CurentPassword");
         StartCoroutine(LoadData());
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -181,7 +182,7 @@ public class UserService : MonoBehaviour {
 			ErrorData Error = JsonUtility.FromJson<ErrorData>(www.text);
 			if(Error.errorCode == 0)
 			{
-				Debug.LogFormat("Register data = {0}", www.text);
+				Debug.LogFormat("Register data = {0}", "***");
 				GetData data = JsonUtility.FromJson<GetData>(www.text);
 				UserData Data = data.data;
 				// After registering, the token is kept only in memory. Login is the step that
@@ -360,7 +361,7 @@ public class UserService : MonoBehaviour {
 								switch(val.Type)
 								{
 									case "I": MyPlayerPrefs.SetInt(val.Key, Int32.Parse(val.Val)); break;
-									case "F": MyPlayerPrefs.SetFloat(val.Key, float.Parse(val.Val)); break;
+									case "F": MyPlayerPrefs.SetFloat(val.Key, float.Parse(val.Val.Replace(',', '.'), CultureInfo.InvariantCulture)); break;
 									case "S": MyPlayerPrefs.SetString(val.Key, val.Val); break;
 								}
 							}

@@ -20,6 +20,8 @@ public class WaitLoadingScreen : MonoBehaviour
 		t += Time.unscaledDeltaTime;
 		if (	t >= WaitTime ) {
 			OnEndWait.Invoke();
+			// Once: the component turns itself off after the event.
+			enabled = false;
 		}
 	}
 }

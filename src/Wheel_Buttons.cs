@@ -77,6 +77,7 @@ public class Wheel_Buttons : MonoBehaviour {
 			MyPlayerPrefs.SetInt("Car_ID_" + CarManager.Instance.Car_ID.ToString() + "_Wheel",CarManager.Instance.Wheel_ID);
 			GameManager.Instance.Player_Money -= Wheel_Price;
 			GameManager.Instance.Save_Game();
+			UpdateInfo();
 		} else {
 			GameManager.Instance.OpenShop ();
 		}

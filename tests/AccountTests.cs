@@ -1,5 +1,7 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
+using System.IO;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -64,16 +66,26 @@ public class AccountTests : Net
     public void RegisterLoginRestore()
     {
         Menu();
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        UnityEngine.Debug.Enabled = true;
         string e = Reg("Ace", "secret");
+        Console.SetOut(console);
+        UnityEngine.Debug.Enabled = false;
         Assert.NotEmpty(UserService.Token);
+        Assert.DoesNotContain(UserService.Token, log.ToString());
         Assert.Equal(UserService.Token, PlayerPrefs.GetString("Token"));
+        Assert.False(PlayerPrefs.HasKey("CurentPassword"));
         Assert.Equal("Ace", UI_Pnl_Top.Instance.PilotName.text);
         MyPlayerPrefs.DeleteAll();
         UI_Pnl_Top.Instance.UpdatePilot();
         Assert.Equal("Anonymous", UI_Pnl_Top.Instance.PilotName.text);
+        PlayerPrefs.SetString("CurentPassword", "secret"); // kept by an earlier version
         LogIn(e, "secret");
         Assert.NotEmpty(UserService.Token);
         Assert.Equal(UserService.Token, PlayerPrefs.GetString("Token"));
+        Assert.False(PlayerPrefs.HasKey("CurentPassword"));
         Assert.Equal("Ace", UI_Pnl_Top.Instance.PilotName.text);
         var p = Panel();
         p.BtnRestoreTab();
@@ -127,7 +139,11 @@ public class AccountTests : Net
         GameManager.Instance.Save_Game(); // uploads through UI_Pnl_Top.SaveData
         Assert.True(Pump(() => up == 2));
         MyPlayerPrefs.SetFloat("MusicVolume", .25f);
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo.CurrentCulture = comma; // a device that writes 0,25
         Host.ApplicationPause(true); // going to the background uploads too
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Assert.True(Pump(() => up == 3));
         // a fresh data folder on another device
         MyPlayerPrefs.DeleteAll();

@@ -83,6 +83,7 @@ public class GarageTests : World
         wb.Purchase_Wheels();
         Assert.Equal(2, Pref("Car_ID_0_Wheel"));
         Assert.Equal(18000, Pref("Player_Money"));
+        Assert.False(wb.Wheel_Buy_Button.activeSelf);
         Assert.Empty(Host.Exceptions);
     }
 

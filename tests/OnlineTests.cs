@@ -83,6 +83,10 @@ public class OnlineTests : Net
         Assert.True(b.PlayBtn.activeSelf);
         Assert.False(b.TopListLoading.activeSelf);
         Assert.Same(GameEnvironment.GetCarByIdx(1).CarPic, b.PrizeImage.sprite);
+        // a board without the player's row: start races the last row, here empty and without a ghost
+        UI_Online.MeTopIdx = -1;
+        b.BtnStart();
+        Assert.True(Pump(() => b.Error.activeSelf));
 
         // next week: Bob, first last week, gets the prize car
         s.Today = () => DateTime.Today.AddDays(7);
@@ -102,6 +106,13 @@ public class OnlineTests : Net
         Assert.True(Pump(() => b.VerError.activeSelf));
         Assert.False(b.Error.activeSelf);
         Assert.Empty(Host.Exceptions);
+        b.BtnClose();
+        Host.Frame();
+        b = Board();
+        Host.Frame();
+        // a bonus that is not a car
+        UserService.OnGetTopList(new[] { new UserService.TopListItem { UserId = 3, I_am = true, Bonus = "Credits_500" }, new UserService.TopListItem { UserId = 1, score = 500, name = "Ann" } });
+        Assert.Equal("Ann", b.TopListItems[1].Name.text);
     }
 
     [Fact]

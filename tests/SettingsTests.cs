@@ -129,7 +129,7 @@ public class SettingsTests : World
         Assert.Equal(52f, DroneCamera.Instance.maxSpeed);
         t1.gameObject.SetActive(false);
         Assert.Equal(0.5f, Time.timeScale);
-        Assert.False(GameGUI.Pause);
+        Assert.True(!GameGUI.Pause && RCC.Instance.CarControlUI.activeSelf);
         t1.gameObject.SetActive(true);
         for (int i = 0; i < fs.Length; i++) Assert.Equal((i + 50).ToString(), ((InputField)fs[i].GetValue(t1)).text);
         Assert.Empty(Host.Exceptions);
@@ -163,11 +163,15 @@ public class SettingsTests : World
         AudioClip a = new AudioClip(), b = new AudioClip();
         var m = Add<PlaySound>("Music", p => { p.Sound = new[] { a, b }; p.Volume = 0.5f; });
         var s = Add<PlaySound>("Sfx", p => { p.Sound = new[] { a }; p.SFX = true; });
-        var o = Add<PlaySound>("Once", p => { p.Sound = new[] { a }; p.PlayOneTime = true; });
+        var o = Add<PlaySound>("Once", p => { p.Sound = new[] { new AudioClip { length = 1 } }; p.PlayOneTime = true; });
         Host.Frame();
         Assert.False(o);
+        Assert.True(o.pAS && o.pAS.isPlaying);
         GameEnvironment.SetMusicVolume(0.4f);
         Assert.Equal((0.2f, 1f), (m.pAS.volume, s.pAS.volume));
+        GameEnvironment.OnSetSFX(0.5f);
+        s.Play();
+        Assert.Equal(0.5f, s.pAS.volume);
         m.PlayClip(9, 1);
         Assert.Same(b, m.pAS.clip);
         GameEnvironment.SoundVolume = 0.6f;
@@ -177,10 +181,12 @@ public class SettingsTests : World
         Object.Destroy(m);
         Host.Frame();
         Assert.Null(GameEnvironment.OnSetMusic);
-        Assert.Empty(Host.Exceptions);
+        Host.Run(1, 0.1f);
+        Assert.False(o.pAS);
         var e = Add<PlaySound>("Empty", p => p.Sound = new AudioClip[0]);
         Host.Frame();
         Assert.False(e);
+        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]

@@ -83,6 +83,19 @@ public class UiTests : World
             Assert.Equal(f, Camera.main.fieldOfView, 2);
         }
         Input.mouseScrollDelta = Vector2.zero;
+        Transform ct = Camera.main.transform;
+        Menu_Manager.Instance.Menu_Camera_Transform = null; // as photo mode does
+        Input.mouseButtons[1] = true;
+        Host.Frame();
+        Input.mousePosition += new Vector3(100, 0, 0);
+        Host.Frame();
+        float z = ct.eulerAngles.z;
+        Assert.Equal(10, z, 2);
+        (Input.mouseButtons[1], Input.mouseButtons[2]) = (false, true);
+        Host.Frame();
+        Host.Frame();
+        Assert.Equal(z, ct.eulerAngles.z, 2); // panning after a roll rolls no further
+        Input.mouseButtons[2] = false;
         float y = t.eulerAngles.y;
         Input.touches = new[] { new Touch { phase = TouchPhase.Began, position = new Vector2(100, 500) } };
         Host.Frame(0.1f);
@@ -229,6 +242,7 @@ public class UiTests : World
         Assert.Equal(new Color(0.5f, 0.5f, 0), l2.GetComponent<Image>().color);
         Host.Frame(0.5f);
         Assert.Equal(Color.red, l2.GetComponent<Image>().color);
+        Assert.Equal(1, n);
         Assert.Equal(v, z.transform.localPosition);
         z.transform.localPosition = Vector3.zero;
         z.gameObject.SetActive(false);
