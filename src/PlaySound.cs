@@ -59,7 +59,7 @@ public class PlaySound : MonoBehaviour
 
 	void OnEnable()
 	{
-        // Returns early only before Start has run and a source already exists.
+        // Before Start has run, returns early if a source already exists.
         if (!isStarting && pAS) return;
         // With nothing to play there is no source to make; Start removes the component.
         if (Sound == null || Sound.Length == 0) return;
