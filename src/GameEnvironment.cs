@@ -231,10 +231,8 @@ public static class GameEnvironment
     {
         // Returns the component on the prefab asset; nothing is instantiated.
         var pref = "DL_Cars/CAR_ID_" + idx.ToString();
-        var phyQ = Resources.Load<GameObject>(pref);
-        var car = phyQ.GetComponent<CarManager>();
-        phyQ = null;
-        return car;
+        var prefab = Resources.Load<GameObject>(pref);
+        return prefab.GetComponent<CarManager>();
     }
 
     /// <summary>
@@ -396,30 +394,30 @@ public static class GameEnvironment
 
     public static bool InternetConnect()
     {
-        // Despite the name, Error ends up true when a host resolved, so true means online.
-        // Dns.GetHostEntry blocks the calling thread until it answers or fails.
-        bool Error = false;
+        // Connected is true when a host resolved. Dns.GetHostEntry blocks the calling thread until
+        // it answers or fails.
+        bool Connected = false;
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
-            Error = false;
+            Connected = false;
         }
         else
         {
             try
             {
                 Dns.GetHostEntry("www.google.com");
-                Error = true;
+                Connected = true;
             }
             catch
             {
                 try
                 {
                     Dns.GetHostEntry("www.yandex.ru");
-                    Error = true;
+                    Connected = true;
                 }
                 catch
                 {
-                    Error = false;
+                    Connected = false;
                 }
             }
         }
@@ -429,10 +427,10 @@ public static class GameEnvironment
             foreach (var obj in UI_Pnl_Top.Instance.NoInternetObj)
             {
                 // The no-internet markers show only while offline.
-                obj.SetActive(!Error);
+                obj.SetActive(!Connected);
             }
         }
-        return Error;
+        return Connected;
     }
 
     internal static int GetPlatform()
