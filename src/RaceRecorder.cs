@@ -22,7 +22,7 @@ public class RaceRecorder : MonoBehaviour
         /// A stored 0 reads back as 0.1 s. 0.1 s is stored as 25, which reads back as 25/256 ≈
         /// 0.098 s. Gaps of 1 s or more do not fit the byte.
         /// </summary>
-        public float Dt => dt == 0 ? 0.1f : (float)dt / 256f;
+        public float Dt => dt == 0 ? 0.1f : dt / 256f;
 
         public RecPos()
         {
@@ -198,9 +198,9 @@ public class RaceRecorder : MonoBehaviour
         }
 		bw.Close();
 		BinaryReader br = new BinaryReader(File.Open(fileName, FileMode.Open));
-		string tIO = System.Convert.ToBase64String(br.ReadBytes((int)br.BaseStream.Length));
+		string base64 = System.Convert.ToBase64String(br.ReadBytes((int)br.BaseStream.Length));
 		br.Close();
-		return tIO;
+		return base64;
 	}
 
 	public IEnumerator LoadRecord(string fileName)
@@ -210,25 +210,25 @@ public class RaceRecorder : MonoBehaviour
 		if (!Enabled) yield break;
 		if (!File.Exists(fileName)) yield break;
 
-		using BinaryReader bw = new BinaryReader(File.Open(fileName, FileMode.Open));
-		if (bw.BaseStream.Length == 0)
+		using BinaryReader br = new BinaryReader(File.Open(fileName, FileMode.Open));
+		if (br.BaseStream.Length == 0)
 		{
-			bw.Close();
+			br.Close();
 			yield break;
 		}
         PlayList = new List<RecPos>();
-        Scores = bw.ReadInt32();
-        Name = bw.ReadString();
+        Scores = br.ReadInt32();
+        Name = br.ReadString();
         // Taken as saved, so it carries the sign written by SaveRecord.
-        Side = bw.ReadInt32();
-		CarId = bw.ReadInt32();
-        WheelId = bw.ReadInt32();
-        PaintId = bw.ReadInt32();
+        Side = br.ReadInt32();
+		CarId = br.ReadInt32();
+        WheelId = br.ReadInt32();
+        PaintId = br.ReadInt32();
         const float angKf = 360f / 255;
 		// Hands back a frame after each 0.1 s of real time, so long files load over several
 		// frames.
 		float t = Time.unscaledTime;
-        while (bw.BaseStream.Position < bw.BaseStream.Length)
+        while (br.BaseStream.Position < br.BaseStream.Length)
 		{
 			try
 			{
@@ -236,14 +236,14 @@ public class RaceRecorder : MonoBehaviour
 				// Added before its fields are read; a sample cut short at the end of the file is
 				// taken out again.
 				PlayList.Add(p);
-                p.Smoke = bw.ReadBoolean();
-                p.BreakLight = bw.ReadBoolean();
-                p.dt = bw.ReadByte();
+                p.Smoke = br.ReadBoolean();
+                p.BreakLight = br.ReadBoolean();
+                p.dt = br.ReadByte();
 				p.Pos = new Vector3(
-				bw.ReadSingle(),
-				bw.ReadSingle(),
-				bw.ReadSingle());
-				p.Rot = Quaternion.Euler(bw.ReadByte() * angKf, bw.ReadByte() * angKf, bw.ReadByte() * angKf);
+				br.ReadSingle(),
+				br.ReadSingle(),
+				br.ReadSingle());
+				p.Rot = Quaternion.Euler(br.ReadByte() * angKf, br.ReadByte() * angKf, br.ReadByte() * angKf);
 			}
 			catch
 			{
@@ -256,7 +256,7 @@ public class RaceRecorder : MonoBehaviour
 				yield return null;
 			}
 		}
-		bw.Close();
+		br.Close();
 		hasRec = true;
 	}
 
