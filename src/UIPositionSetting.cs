@@ -13,7 +13,7 @@ public class UIPositionSetting : MonoBehaviour
         // Each handle copies its control's anchors, pivot, size and scale, so it matches the
         // control it moves.
         transform.localPosition = Vector3.zero;
-        string Tmp = MyPlayerPrefs.GetInt("Control_Type", 1).ToString();
+        string controlType = MyPlayerPrefs.GetInt("Control_Type", 1).ToString();
         RCC.Instance.CarControlUI.SetActive(true);
         Transform cr = RCC.Instance.CarControlUI.transform;
         for (int i = 0; i < cr.transform.childCount; i++)
@@ -21,7 +21,7 @@ public class UIPositionSetting : MonoBehaviour
             RectTransform tt = (RectTransform)cr.transform.GetChild(i);
             if (!tt.gameObject.activeSelf)
                 continue;
-            string key = "Control " + Tmp + "-" + tt.name;
+            string key = "Control " + controlType + "-" + tt.name;
             GameObject go = Instantiate(UiPosControlPref);
             go.transform.SetParent(this.transform);
             go.transform.localScale = tt.localScale;
@@ -34,7 +34,7 @@ public class UIPositionSetting : MonoBehaviour
             uipc.UI = tt.gameObject;
             // In control type 2 the Brake handle moves the left steering button instead of the
             // Brake control.
-            if (Tmp == "2" && tt.name == "Brake")
+            if (controlType == "2" && tt.name == "Brake")
             {
                 tt = (RectTransform)(RCC.Instance.Buttons.leftButton.transform);
             }
@@ -48,14 +48,14 @@ public class UIPositionSetting : MonoBehaviour
         Destroy(transform.root.gameObject);
         RCC.Instance.CarControlUI.SetActive(false);
         GamePause.Instance.PausePanel.SetActive(true);
-        string Tmp = MyPlayerPrefs.GetInt("Control_Type", 1).ToString();
+        string controlType = MyPlayerPrefs.GetInt("Control_Type", 1).ToString();
         Transform cr = RCC.Instance.CarControlUI.transform;
         // Saves every child, active or not. Positions are divided by the canvas scale factor so
         // they don't depend on screen size; with factor 2, (200,100) is stored as (100,50).
         for (int i = 0; i < cr.transform.childCount; i++)
         {
             RectTransform tt = (RectTransform)cr.transform.GetChild(i);
-            MyPlayerPrefs.SetString("Control " + Tmp + "-" + tt.name + "_setPOS", RCC.VectorToStr(tt.position / RCC.Instance.UICanvas.scaleFactor));
+            MyPlayerPrefs.SetString("Control " + controlType + "-" + tt.name + "_setPOS", RCC.VectorToStr(tt.position / RCC.Instance.UICanvas.scaleFactor));
         }
     }
 
@@ -66,7 +66,6 @@ public class UIPositionSetting : MonoBehaviour
 
     public static void SetDefaultPos()
     {
-        string Tmp = MyPlayerPrefs.GetInt("Control_Type", 1).ToString();
         Transform cr = RCC.Instance.CarControlUI.transform;
         for (int i = 0; i < cr.transform.childCount; i++)
         {
@@ -81,13 +80,13 @@ public class UIPositionSetting : MonoBehaviour
     {
         if (RCC.Instance == null)
             return;
-        string Tmp = MyPlayerPrefs.GetInt("Control_Type", 1).ToString();
+        string controlType = MyPlayerPrefs.GetInt("Control_Type", 1).ToString();
         Transform cr = RCC.Instance.CarControlUI.transform;
         for (int i = 0; i < cr.transform.childCount; i++)
         {
             RectTransform tt = (RectTransform)cr.transform.GetChild(i);
             // Falls back to the default position when nothing is saved for this control type.
-            tt.position = RCC.StrToVector(MyPlayerPrefs.GetString("Control " + Tmp + "-" + tt.name + "_setPOS", MyPlayerPrefs.GetString(tt.name + "_defPOS")))* RCC.Instance.UICanvas.scaleFactor;
+            tt.position = RCC.StrToVector(MyPlayerPrefs.GetString("Control " + controlType + "-" + tt.name + "_setPOS", MyPlayerPrefs.GetString(tt.name + "_defPOS")))* RCC.Instance.UICanvas.scaleFactor;
         }
     }
 }
