@@ -56,19 +56,19 @@ public class GameManager : MonoBehaviour
     {
         get
         {
-            return (int) player_Money;
+            return player_Money;
         }
         set
         {
             // No popup on the first assignment (pm is false), so loading the balance does not
             // animate, and none when the value is unchanged. The setter never saves.
-            if (BalanceAdd.Instance && pm && (int) player_Money != value)
+            if (BalanceAdd.Instance && pm && player_Money != value)
             {
-                BalanceAdd.Instance.Show((int) player_Money, value);
+                BalanceAdd.Instance.Show(player_Money, value);
             }
 
             pm = true;
-            player_Money = (ObscuredInt)value;
+            player_Money = value;
             if (BalanceAdd.Instance)
             {
                 BalanceAdd.Instance.OnEnable();

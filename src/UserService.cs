@@ -268,9 +268,9 @@ public class UserService : MonoBehaviour {
 				OnlineSetup.CarTypeFilter = setup.CarTypeFilter;
 				OnlineSetup.Complicacy = setup.Complicacy;
 				OnlineSetup.OriginFilter = setup.OriginFilter;
-				OnlineSetup.OnlineBonus = (string)N ["data"]["bonus"];
+				OnlineSetup.OnlineBonus = N ["data"]["bonus"];
 				// Results and ghost requests sent after this point use the server's track id.
-				track = (string)N ["data"]["id"];
+				track = N ["data"]["id"];
 				
 				if(OnGetOnlineSetup != null) OnGetOnlineSetup();
 			}
@@ -523,7 +523,7 @@ public class UserService : MonoBehaviour {
 			if(Error.errorCode == 0)
 			{
 				var N = JSON.Parse(www.text);
-				var data = (JSONNode)N["data"];
+				var data = N["data"];
 
 				// "data" is an array of entries, and position and rank order are taken from the
 				// server unchanged.
@@ -531,13 +531,13 @@ public class UserService : MonoBehaviour {
 				for (int i = 0; i < data.Count; i++) {
 					JSONNode child = data[i];
 					tops[i] = new TopListItem();
-					tops[i].UserId = (int)child["user_id"];
-					tops[i].position = (int)child["position"];
-					tops[i].score = (int)child["score"];
-					tops[i].name = (string)child["name"];
-					tops[i].I_am = (bool)child["i_am"].AsBool;
-					tops[i].Tag = JsonUtility.FromJson<TagData>((string)child["tag"]);
-					tops[i].Bonus = (string)child["bonus"];
+					tops[i].UserId = child["user_id"];
+					tops[i].position = child["position"];
+					tops[i].score = child["score"];
+					tops[i].name = child["name"];
+					tops[i].I_am = child["i_am"].AsBool;
+					tops[i].Tag = JsonUtility.FromJson<TagData>(child["tag"]);
+					tops[i].Bonus = child["bonus"];
 				}
 
 				if(OnGetTopList != null) OnGetTopList(tops);
@@ -570,7 +570,7 @@ public class UserService : MonoBehaviour {
 			{
 				var N = JSON.Parse(www.text);
 
-				if(OnGetGhost != null) OnGetGhost((string)N["data"]["data"]);
+				if(OnGetGhost != null) OnGetGhost(N["data"]["data"]);
 			}
 			else
 				if(OnError != null) OnError(GameEnvironment.LocalText(string.Format("AU.Err.{0}", Error.errorCode)));
