@@ -7,8 +7,7 @@ public static class RestRequeser {
 
     internal static WWW Get(string url)
 	{
-        WWW www = new WWW(url);
-        return www;
+        return new WWW(url);
     }
 
     public static WWW Post(string url, Dictionary<string, string> data)
@@ -19,8 +18,7 @@ public static class RestRequeser {
 			form.AddField(post.Key, post.Value);
 		}
 
-		WWW www = new WWW(url, form);
-		return www;
+		return new WWW(url, form);
     }
 
     /// <summary>

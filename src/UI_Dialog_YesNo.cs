@@ -10,8 +10,7 @@ public class UI_Dialog_YesNo : MonoBehaviour
     static internal UI_Dialog_YesNo Show()
     {
         GameObject go = Instantiate(Resources.Load<GameObject>("DialogYN"));
-        UI_Dialog_YesNo dyn = go.GetComponent<UI_Dialog_YesNo>();
-        return dyn;
+        return go.GetComponent<UI_Dialog_YesNo>();
     }
 
     public UnityEvent OnYes;
